@@ -18,7 +18,6 @@ namespace ZalsaNia.Cam.NC.PostProcessors.Bases.Philips.Dmg
 			IS_G80X = base.AddPPData("IS_G80X");
 		}
 
-					
 		public override void LoadParameters()
 		{
 			base.LoadParameters();
@@ -88,7 +87,6 @@ namespace ZalsaNia.Cam.NC.PostProcessors.Bases.Philips.Dmg
 			base.AddDelegateDatabaseEvent("DEFINE_OFFSET,CHANGE", new DatabaseEvent.GenerateEvent(this.PhilipsOffsetChange));
 		}
 
-											
 		private bool PhilipsDmuFdMillPlus(string inDatabaseEvent)
 		{
 			// Axis addresses are only swapped when mode_turn_YZ is enabled; otherwise they keep
@@ -152,7 +150,7 @@ namespace ZalsaNia.Cam.NC.PostProcessors.Bases.Philips.Dmg
 			}
 			return true;
 		}
-					
+
 		private bool PhilipsOffsetChange(string inPpEventName)
 		{
 			if (base.CurrentOffset != null && double.IsNaN(base.CurrentOffset.GetDataValue("OFFSET_INDEX_TOOL_NUMBER")))

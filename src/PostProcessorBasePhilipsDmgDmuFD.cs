@@ -133,12 +133,12 @@ namespace ZalsaNia.Cam.NC.PostProcessors.Bases.Philips.Dmg
 				}
 				foreach (string expression in base.CurrentOperation.UserRemarkList)
 				{
-					int num = expression.IndexOf("O=");
-					if (num >= 0)
+					int index = expression.IndexOf("O=");
+					if (index >= 0)
 					{
 						// Any remark containing "O=" overrides the tool point, and the last
 						// matching remark wins; text after "O=" must parse as a number.
-						this.PHILIPS_TOOL_POINT.Value = UtilString.ToDouble(expression.Substring(num + 2));
+						this.PHILIPS_TOOL_POINT.Value = UtilString.ToDouble(expression.Substring(index + 2));
 						// An unparsable value leaves NaN in the tool point and only logs a
 						// warning.
 						if (double.IsNaN(this.PHILIPS_TOOL_POINT.Value))
